@@ -224,6 +224,9 @@ public class GameController : MonoBehaviour {
                     Unpause();
                     GUIMode = GUIModes.RaceStandings;
                     gui.animationTimer = 0;
+                    // The next race's grid follows this result.
+                    for (int i = 0; i < 8; i++)
+                        racer[i].lastRacePosition = racer[i].place;
                 }
             }
             if (GUIMode == GUIModes.RaceStandings) {

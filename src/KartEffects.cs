@@ -10,7 +10,7 @@ public class KartEffects : MonoBehaviour
 	KartItems item;
 	KartMovement movement;
 	KartController kc;
-	public AudioClip[] impactSounds = new AudioClip[3];
+	public AudioClip[] impactSounds = new AudioClip[4];
 	[System.NonSerialized]
 	public bool audioActive = true;
 	public AudioClip lapCompleteSound;

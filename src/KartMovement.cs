@@ -436,7 +436,7 @@ public class KartMovement : MonoBehaviour
 			}
 			if(initialBoost >= 2.9f && initialBoost <= 100f)
 			{
-				Instantiate(items.itemPrefabs[2], transform.position, transform.rotation);
+				Instantiate(items.itemPrefabs[2], transform.position, transform.rotation).GetComponent<itemHolding>().owner = gameObject;
 				initialBoost = 999f;
 			}
 		}
