@@ -42,10 +42,7 @@ static class Program {
             for (int i = 0; i < karts.Length; i++) {
                 // The host plays the physics: each kart goes round at its own pace.
                 if (karts[i].racing) along[i] += (26 + 0.7f * (karts[i].playerID % 5)) * Step;
-                Vector3 before = karts[i].transform.position;
-                karts[i].transform.position = Scenes.PointAt(along[i], Scenes.Lane(i));
-                karts[i].transform.rotation = Scenes.Facing(Scenes.DirectionAt(along[i]));
-                karts[i].GetComponent<Rigidbody>().velocity = (karts[i].transform.position - before) / Step;
+                Scenes.Place(karts[i], along[i], Scenes.Lane(i), Step);
             }
             if (GameController.racer[0].car.GetComponent<KartController>().finished) Input.axes["Universal Select"] = 1;
             Engine.Frame(Step);

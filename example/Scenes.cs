@@ -37,8 +37,14 @@ public static class Scenes {
             s -= Vector3.Distance(a, b);
         }
     }
-    /// <summary>A kart faces -x in its own space, so its rotation for a heading.</summary>
-    public static Quaternion Facing(Vector3 direction) => Quaternion.LookRotation(Vector3.Cross(Vector3.up, direction), Vector3.up);
+    /// <summary>The host's physics: puts a kart at that point of the loop, facing the way (a
+    /// kart faces -x in its own space), its velocity set to match the move.</summary>
+    public static void Place(KartController kart, float along, float lane, float deltaTime) {
+        Vector3 before = kart.transform.position;
+        kart.transform.position = PointAt(along, lane);
+        kart.transform.rotation = Quaternion.LookRotation(Vector3.Cross(Vector3.up, DirectionAt(along)), Vector3.up);
+        kart.GetComponent<Rigidbody>().velocity = (kart.transform.position - before) / deltaTime;
+    }
 
     static T Named<T>(string name) where T : UnityEngine.Object, new() => new T { name = name };
     static Texture2D Blank() => new Texture2D(1, 1);
