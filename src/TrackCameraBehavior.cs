@@ -21,6 +21,12 @@ public class TrackCameraBehavior : MonoBehaviour {
 		float before = timePassed;
 		timePassed += Time.deltaTime;
 
+		// The intro fades the track in; GameController fades in only the menu scenes.
+		if(!GameController.changingScenes) {
+			GUIController gui = GameController.Master.GetComponent<GUIController>();
+			gui.fadeBlack = Mathf.Max(0, gui.fadeBlack - Time.deltaTime);
+		}
+
 		// The karts' own cameras come on during the countdown (KartController).
 		if(before < 12 && timePassed >= 12) {
 			GameController.GUIMode = GameController.GUIModes.Countdown;
