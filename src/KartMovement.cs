@@ -744,7 +744,7 @@ public class KartMovement : MonoBehaviour
 					}
 					if(col.gameObject.GetComponent<itemHolding>().owner != this.gameObject)
 					{
-						effects.CelebrateOnce(true);
+						col.gameObject.GetComponent<itemHolding>().owner.GetComponent<KartEffects>().CelebrateOnce(true);
 					}
 				}
 				else
