@@ -12,7 +12,7 @@ static class Game {
     /// <summary>Boots scene 0 with empty PlayerPrefs (unless kept) on a desktop, and runs one frame.</summary>
     public static GameController Boot(bool keepPrefs = false) {
         if (!keepPrefs) {
-            PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "kart-tests.prefs");
+            PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "kart-tests-" + System.Environment.ProcessId + ".prefs");
             File.Delete(PlayerPrefs.path);
         }
         // What a new process would hold: the game's statics as first loaded.
