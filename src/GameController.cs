@@ -363,6 +363,9 @@ public class GameController : MonoBehaviour {
 	
 	public void InitializeRacers(byte numberOfHumanPlayers, bool cpuPlayers, byte cpuDifficulty) {
 		humanPlayers = numberOfHumanPlayers;
+		// The race's CPU settings, read by KartMovement and GetCPUDifficultyName.
+		cpusEnabled = cpuPlayers;
+		GameController.cpuDifficulty = cpuDifficulty;
 		
 		if(cpuPlayers)
 			totalPlayers = 8;
