@@ -40,9 +40,9 @@ static class Game {
     }
 
     /// <summary>Sets a race up as the menu would, goes to the track and runs until its first frame.</summary>
-    public static void Race(int track = 0, bool timeTrial = false, byte humans = 1) {
+    public static void Race(int track = 0, bool timeTrial = false, byte humans = 1, byte difficulty = 1) {
         GameController.GameMode = timeTrial ? GameController.GameModes.TimeTrials : GameController.GameModes.GrandPrix;
-        GameController.MasterGC.InitializeRacers(humans, !timeTrial, 1);
+        GameController.MasterGC.InitializeRacers(humans, !timeTrial, difficulty);
         GameController.MasterGC.GoToScene(4 + track);
         while (GameController.changingScenes) Engine.Frame(Step);
         Engine.Frame(Step);

@@ -30,7 +30,9 @@ public class PiecesTests {
         Assert.Equal(8, totalPlayers);
         Assert.Equal(new[] { 2, 6 }, Slots(r => !r.isAI));
         Assert.Equal(8, Slots(r => r.participating).Length);
+        Assert.Equal("Hard", GetCPUDifficultyName());
         gc.InitializeRacers(3, false, 0);
+        Assert.Equal("None", GetCPUDifficultyName());
         Assert.Equal(3, totalPlayers);
         Assert.Equal(new[] { 0, 1, 2 }, Slots(r => r.participating));
 
@@ -50,7 +52,8 @@ public class PiecesTests {
         Assert.Equal("Random", GetCourseSelectionModeName());
         CourseSelectMode = CourseSelectModes.InOrder;
 
-        Assert.Equal("Easy", GetCPUDifficultyName()); // difficulty 0
+        cpuDifficulty = 0;
+        Assert.Equal("Easy", GetCPUDifficultyName());
         cpuDifficulty = 2;
         Assert.Equal("Hard", GetCPUDifficultyName());
         cpusEnabled = false;
