@@ -16,7 +16,7 @@ public static class Scenes {
     /// <summary>Along the loop: the checkpoints (the first is the finish line) and the AI
     /// waypoints by order (a fork at order 3).</summary>
     public static readonly float[] CheckpointAt = { 0, 45, 90, 130, 200, 260, 320, 345 };
-    public static readonly float[] WaypointAt = { 5, 60, 110, 150, 230, 310, 370 };
+    public static readonly float[] WaypointAt = { 5, 60, 110, 150, 230, 310, 340 };
     /// <summary>Grid slot i lies GridAt[i] behind the finish line, in lane i.</summary>
     public static float GridAt(int slot) => 6 + 4 * slot;
     public static float Lane(int slot) => -10.5f + 3 * slot;
