@@ -156,7 +156,6 @@ public class RaceTests {
         float[] along = karts.Select(k => Scenes.Length - k.transform.position.x).ToArray();
         float[] lane = karts.Select(k => k.transform.position.z).ToArray();
         float[] finishedAt = new float[2];
-        GameController.GUIModes closedIn = GameController.GUIModes.InRace;
         while (GameController.GUIMode != GameController.GUIModes.RaceFinish && Time.time < 120) {
             for (int i = 0; i < karts.Length; i++) {
                 // Racer 0 is the fastest and racer 1 the slowest; the others in between by slot.
