@@ -36,9 +36,8 @@ namespace UnityEngine {
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        // A trigger reads back as true through GetBool, as in Unity, until something resets it.
+        // A trigger reads back as true through GetBool, as in Unity.
         public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) ? (float)v : 0;
     }

@@ -116,7 +116,6 @@ namespace UnityEngine {
     }
 
     public static class Debug {
-        public static void Log(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.Error.WriteLine(message);
         public static void LogException(Exception exception) { Engine.errors.Add(exception); Console.Error.WriteLine(exception); }
         // Lines are drawn only in Unity's scene view; there is nothing to draw here.

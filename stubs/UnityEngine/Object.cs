@@ -108,8 +108,6 @@ namespace UnityEngine {
 
         public Transform parent { get => _parent; set => SetParent(value, true); }
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform p, bool worldPositionStays) {
             Vector3 pos = position, scale = lossyScale;

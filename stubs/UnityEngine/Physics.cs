@@ -40,7 +40,7 @@ namespace UnityEngine {
         Vector3 Half { get { Vector3 s = Vector3.Scale(size, transform.lossyScale) / 2; return new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
     }
 
-    public struct JointSpring { public float spring, damper, targetPosition; }
+    public struct JointSpring { public float spring, damper; }
     public struct WheelFrictionCurve { public float stiffness; }
 
     public class WheelCollider : Collider {
