@@ -15,15 +15,12 @@ public class AIwaypointController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The waypoint after this one, wrapping past the highest order to the finish line as
-	/// KartMovement does. At a fork the first one found is taken.
+	/// The waypoint after this one; past the highest order comes the finish line, as in
+	/// KartMovement. At a fork the first one found is taken.
 	/// </summary>
 	public GameObject Next() {
-		byte next = (byte)(order + 1);
-		if(next > GameController.numberOfWaypoints)
-			next = 0;
 		foreach(GameObject w in GameObject.FindGameObjectsWithTag("AI Waypoint"))
-			if(w.GetComponent<AIwaypointController>().order == next)
+			if(w.GetComponent<AIwaypointController>().order == order + 1)
 				return w;
 		return finishLine;
 	}
