@@ -35,9 +35,12 @@ namespace UnityEngine {
     public class BoxCollider : Collider {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        internal Vector3 Min => transform.TransformPoint(center) - Half;
-        internal Vector3 Max => transform.TransformPoint(center) + Half;
-        Vector3 Half { get { Vector3 s = Vector3.Scale(size, transform.lossyScale) / 2; return new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
+        internal void Bounds(out Vector3 min, out Vector3 max) {
+            Vector3 c = transform.TransformPoint(center), s = Vector3.Scale(size, transform.lossyScale) / 2;
+            Vector3 half = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
+            min = c - half;
+            max = c + half;
+        }
     }
 
     public struct JointSpring { public float spring, damper; }
@@ -103,7 +106,8 @@ namespace UnityEngine {
         internal static void Step() {
             BoxCollider[] boxes = Boxes();
             Rigidbody[] bodies = boxes.Select(c => c.attachedRigidbody).ToArray();
-            Vector3[] mins = boxes.Select(c => c.Min).ToArray(), maxs = boxes.Select(c => c.Max).ToArray();
+            Vector3[] mins = new Vector3[boxes.Length], maxs = new Vector3[boxes.Length];
+            for (int i = 0; i < boxes.Length; i++) boxes[i].Bounds(out mins[i], out maxs[i]);
             HashSet<(BoxCollider, BoxCollider)> now = new HashSet<(BoxCollider, BoxCollider)>();
             for (int i = 0; i < boxes.Length; i++)
                 for (int j = i + 1; j < boxes.Length; j++) {
@@ -138,7 +142,8 @@ namespace UnityEngine {
             hitInfo = new RaycastHit();
             float best = maxDistance;
             foreach (BoxCollider box in Boxes()) {
-                Vector3 min = box.Min, max = box.Max, o = ray.origin, d = ray.direction;
+                box.Bounds(out Vector3 min, out Vector3 max);
+                Vector3 o = ray.origin, d = ray.direction;
                 if (o.x >= min.x && o.x <= max.x && o.y >= min.y && o.y <= max.y && o.z >= min.z && o.z <= max.z) continue;
                 float near = 0, far = best;
                 for (int k = 0; k < 3 && near <= far; k++) {
