@@ -21,21 +21,19 @@ public static class Scenes {
     public static float GridAt(int slot) => 6 + 4 * slot;
     public static float Lane(int slot) => -10.5f + 3 * slot;
 
-    public static Vector3 DirectionAt(float s) {
+    // The side of the loop that s lies on: its start, its direction and how far along it s is.
+    static (Vector3 start, Vector3 direction, float along) Side(float s) {
         s = ((s % Length) + Length) % Length;
         for (int i = 0; ; i++) {
             Vector3 a = Corners[i], b = Corners[(i + 1) % Corners.Length];
-            if (s < Vector3.Distance(a, b)) return (b - a).normalized;
+            if (s < Vector3.Distance(a, b)) return (a, (b - a).normalized, s);
             s -= Vector3.Distance(a, b);
         }
     }
+    public static Vector3 DirectionAt(float s) => Side(s).direction;
     public static Vector3 PointAt(float s, float lane = 0) {
-        s = ((s % Length) + Length) % Length;
-        for (int i = 0; ; i++) {
-            Vector3 a = Corners[i], b = Corners[(i + 1) % Corners.Length];
-            if (s < Vector3.Distance(a, b)) return a + (b - a).normalized * s + Vector3.Cross(Vector3.up, (b - a).normalized) * lane;
-            s -= Vector3.Distance(a, b);
-        }
+        (Vector3 start, Vector3 direction, float along) = Side(s);
+        return start + direction * along + Vector3.Cross(Vector3.up, direction) * lane;
     }
     /// <summary>The host's physics: puts a kart at that point of the loop, facing the way (a
     /// kart faces -x in its own space), its velocity set to match the move.</summary>
