@@ -43,7 +43,12 @@ static class Game {
     public static void Race(int track = 0, bool timeTrial = false, byte humans = 1, byte difficulty = 1) {
         GameController.GameMode = timeTrial ? GameController.GameModes.TimeTrials : GameController.GameModes.GrandPrix;
         GameController.MasterGC.InitializeRacers(humans, !timeTrial, difficulty);
-        GameController.MasterGC.GoToScene(4 + track);
+        GoTo(4 + track);
+    }
+
+    /// <summary>Goes to a scene as the menus do and runs until its first frame.</summary>
+    public static void GoTo(int scene) {
+        GameController.MasterGC.GoToScene(scene);
         while (GameController.changingScenes) Engine.Frame(Step);
         Engine.Frame(Step);
     }

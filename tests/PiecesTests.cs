@@ -6,12 +6,6 @@ using Xunit;
 using static GameController;
 
 public class PiecesTests {
-    static void GoTo(int scene) {
-        MasterGC.GoToScene(scene);
-        while (changingScenes) Engine.Frame(Game.Step);
-        Engine.Frame(Game.Step);
-    }
-
     static int[] Slots(System.Func<Racer, bool> f) => Enumerable.Range(0, 8).Where(i => f(racer[i])).ToArray();
 
     [Fact]
@@ -106,7 +100,7 @@ public class PiecesTests {
     [Fact]
     public void MenuPiecesFollowSelectionPulseShowVersionAndTrophyByPlace() {
         Game.Boot();
-        GoTo(1);
+        Game.GoTo(1);
         Game.Run(0.3f);
         RectTransform sel = Object.FindObjectOfType<SelectorIndicator>().GetComponent<RectTransform>();
         // the button selected: at (0, -120), 300 x 60
@@ -131,7 +125,7 @@ public class PiecesTests {
         Assert.NotEqual(scale, text.rectTransform.localScale.x);
         Assert.All(Object.FindObjectsOfType<VersionNo>(), v => Assert.StartsWith("V 1.0 (2026-12-13)", v.GetComponent<GUIText>().text));
 
-        GoTo(2);
+        Game.GoTo(2);
         trophy cup = Object.FindObjectOfType<trophy>();
         Renderer r = cup.GetComponent<Renderer>();
         Material[] medals = { cup.gold, cup.silver, cup.bronze };
@@ -198,10 +192,10 @@ public class PiecesTests {
 
         string Roundabout() => Object.FindObjectOfType<rainbowRoundabout>().GetComponent<Renderer>().material.name;
         Input.held.Add(KeyCode.R);
-        GoTo(5);
+        Game.GoTo(5);
         Input.held.Remove(KeyCode.R);
         Assert.Equal("rainbow", Roundabout());
-        GoTo(5);
+        Game.GoTo(5);
         Assert.Equal("roundabout", Roundabout());
     }
 }

@@ -53,8 +53,7 @@ public class RaceTests {
         Assert.Equal(1, gc.GetComponent<AudioSource>().volume);
 
         foreach (int scene in new[] { 1, 2 }) {
-            gc.GoToScene(scene);
-            while (GameController.changingScenes) Engine.Frame(Game.Step);
+            Game.GoTo(scene);
             Assert.Equal(scene == 1 ? "menu music" : "elevator music", gc.GetComponent<AudioSource>().clip.name);
             Assert.False(GameController.inRace);
             Assert.Equal(0, GameController.currentRaceNumber);
@@ -92,9 +91,7 @@ public class RaceTests {
         GameController gc = Game.Boot();
         gc.InitializeRacers(1, true, 1);
         for (int i = 0; i < 8; i++) GameController.racer[i].lastRacePosition = (byte)((i + 3) % 8 + 1);
-        gc.GoToScene(4);
-        while (GameController.changingScenes) Engine.Frame(Game.Step);
-        Engine.Frame(Game.Step);
+        Game.GoTo(4);
         GameObject[] spots = Object.FindObjectOfType<startingPositionsController>().StartingPositions;
         for (int i = 0; i < 8; i++) Assert.Equal(spots[(i + 3) % 8].transform.position, Game.Kart(i).transform.position);
     }
