@@ -88,6 +88,7 @@ public class GameController : MonoBehaviour {
 			MasterGC = this;
 		} else {
 			Destroy(this.gameObject);
+			return;
 		}
         
         // On mobile, tall screens render at half resolution in each dimension.

@@ -24,10 +24,13 @@ public class RaceTests {
         Game.Run(2);
         Assert.True(music.isPlaying);
 
-        SceneManager.LoadScene(0);
-        Engine.Frame(Game.Step);
+        gc.InitializeRacers(2, true, 2);
+        Racer first = GameController.racer[0];
+        Game.GoTo(0);
         Assert.Single(Object.FindObjectsOfType<GameController>());
         Assert.Same(gc, GameController.MasterGC);
+        Assert.Equal((2, 2), (GameController.humanPlayers, GameController.cpuDifficulty));
+        Assert.Same(first, GameController.racer[0]);
     }
 
     [Fact]
