@@ -22,10 +22,19 @@ public class GUIController : MonoBehaviour {
 	[System.NonSerialized] public float[] timeFinished = new float[4];
 	[System.NonSerialized] public float animationTimer = 0;
 	[System.NonSerialized] public float fadeBlack = 0;
+	bool touchPauseHeld = false;
 
 	void Update() {
 		// Screen animations keep running while the game is paused.
 		animationTimer += Time.unscaledDeltaTime;
+
+		// A press of a pause key or of the touch pause button pauses or resumes the race.
+		bool pausePressed = Input.GetKeyDown(LKInput.Pause) || Input.GetKeyDown(LKInput.PauseAlt) || (TouchControls.btn_pause && !touchPauseHeld);
+		touchPauseHeld = TouchControls.btn_pause;
+		if(pausePressed && GameController.inRace && !GameController.raceOver) {
+			if(GameController.paused) GameController.Unpause();
+			else GameController.Pause();
+		}
 
 		if(GameController.inRace)
 			for(int i = 0; i < 4; i++) {

@@ -167,6 +167,10 @@ public class OptionsInputTests : System.IDisposable {
     [Fact]
     public void PauseStopsTheRaceClockAndUnpauseResumesAtGameSpeed() {
         Game.Boot();
+        Input.held.Add(LKInput.Pause); // outside a race the key does nothing
+        Game.Run(0.1f);
+        Assert.False(paused);
+        Input.held.Clear();
         Game.Race();
         TrackCameraBehavior track = Object.FindObjectOfType<TrackCameraBehavior>();
         Game.Run(1);
@@ -180,6 +184,23 @@ public class OptionsInputTests : System.IDisposable {
         Game.Run(1);
         Assert.Equal((false, 2f), (paused, Time.timeScale));
         Assert.Equal(clock + 2, track.timePassed, 1);
+
+        // Each press of the pause key toggles; holding it does not.
+        Input.held.Add(LKInput.Pause);
+        Game.Run(1);
+        clock = track.timePassed;
+        Input.held.Clear();
+        Game.Run(1);
+        Assert.Equal((true, clock), (paused, track.timePassed));
+        Input.held.Add(PauseAlt);
+        Game.Run(1);
+        Assert.True(!paused && track.timePassed > clock);
+
+        Texture[] pads = BootOnTouchPhone();
+        Game.Race();
+        Press((Drawn(pads[2]), 0.5f, 0.5f));
+        Game.Run(1);
+        Assert.True(paused);
     }
 
     static (int, int, bool) Size() => (Screen.width, Screen.height, Screen.fullScreen);
