@@ -43,8 +43,9 @@ public class KartItems : MonoBehaviour
 	{
 		// Turns the held button into one-frame edges. Press is true only on the frame the hold
 		// starts, and Release only on the frame it ends. Everything below reads these edges, not
-		// the raw button.
-		if(itemButton && !itemButtonPress && !itemButtonHold)
+		// the raw button. While the roulette runs the button counts as up, so a button held
+		// when it ends presses on the item drawn.
+		if(itemButton && !choosingItem && !itemButtonPress && !itemButtonHold)
 		{
 			itemButtonHold=true;
 			itemButtonPress=true;
@@ -54,7 +55,7 @@ public class KartItems : MonoBehaviour
 			itemButtonPress=false;
 		}
 
-		if(!itemButton && !itemButtonRelease && itemButtonHold)
+		if((!itemButton || choosingItem) && !itemButtonRelease && itemButtonHold)
 		{
 			itemButtonHold=false;
 			itemButtonRelease=true;

@@ -87,6 +87,27 @@ public class ItemTests {
         // The thrower celebrates the hit, as with every other item's hit; the victim does not.
         Assert.True(kart.kartParts.character.GetComponent<Animator>().GetBool("CelebrateT"));
         Assert.False(other.kartParts.character.GetComponent<Animator>().GetBool("CelebrateT"));
+
+        // A network kart's button reaches its items as sent. It counts as up while the roulette
+        // runs, so no shown item is used or kept; held to the end, it presses on the item drawn.
+        KartController remote = Game.Kart(7);
+        remote.movement.networkRemote = true;
+        remote.items.itemButton = true;
+        Assert.Equal(1, remote.place);
+        GameObject.FindGameObjectWithTag("Item Box").transform.position = remote.transform.position;
+        Engine.Frame(Game.Step);
+        Assert.True(remote.items.choosingItem);
+        int things = GameObject.FindGameObjectsWithTag("Items").Length;
+        Game.Run(1f);
+        remote.items.itemButton = false;
+        Engine.Frame(Game.Step);
+        remote.items.itemButton = true;
+        Game.Run(1.3f);
+        Assert.True(remote.items.choosingItem);
+        Assert.Equal(things, GameObject.FindGameObjectsWithTag("Items").Length);
+        Assert.Equal(0, remote.movement.boostSeconds + remote.items.starTimer);
+        Game.Run(0.3f);
+        Assert.NotNull(remote.items.itemInstances[0]);
         Assert.Empty(Engine.errors);
     }
 
