@@ -627,8 +627,8 @@ public class KartMovement : MonoBehaviour
 		
 		// The visual wheels ease toward the goal at 1/8 of the gap per frame, applied as a delta
 		// rotation.
-		wheelRotation += (wheelRotationGoal - wheelRotation) / 8f;
 		wheelRotationDiff = (wheelRotationGoal - wheelRotation) / 8f;
+		wheelRotation += wheelRotationDiff;
 		kartParts.wheels[0].transform.Rotate(transform.up, wheelRotationDiff, Space.World);
 		kartParts.wheels[1].transform.Rotate(transform.up, wheelRotationDiff, Space.World);
 		
