@@ -159,6 +159,7 @@ public class GameController : MonoBehaviour {
 		            		numPlayers++;
 					}
             	}
+            float[] keys = (float[])ranks.Clone();
             // After the ascending sort, Reverse puts ranks in descending order. Empty slots stay
             // at NegativeInfinity and sink to the end.
             System.Array.Sort(ranks);
@@ -172,7 +173,7 @@ public class GameController : MonoBehaviour {
             	add = false;
 	            for(int i = 0; i < totalPlayers; i++)
 	            	if(racer[i].car != null)
-	            		if(!add && !added[i] && racer[i].car.GetComponent<KartController>().rawPosition == ranks[j]) {
+	            		if(!add && !added[i] && keys[i] == ranks[j]) {
 							added[i] = true;
 							add = true;
 							ranksInt[j] = i;

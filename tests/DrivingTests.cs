@@ -258,9 +258,11 @@ public class DrivingTests {
         Drift(k, 0);
         Assert.Equal(0, Sparks().Item1);
 
-        // Top-half finishers celebrate, the others are sad; a finished kart's engine stops.
+        // Top-half finishers celebrate, the others are sad; a finished kart's engine stops. The
+        // last one finishes a second after the rest.
         KartController last = cpus.First(c => c.place == 8);
-        k.finished = last.finished = true;
+        last.time += 1;
+        foreach (KartController c in cpus.Append(k)) c.finished = true;
         Engine.Frame(Game.Step);
         Assert.True(Anim(k).GetBool("CelebratingB") && Anim(last).GetBool("SadB") && !engine.enabled);
     }
