@@ -171,7 +171,7 @@ public class GameController : MonoBehaviour {
             
             for(int j = 0; j < 8; j++) {
             	add = false;
-	            for(int i = 0; i < totalPlayers; i++)
+	            for(int i = 0; i < 8; i++)
 	            	if(racer[i].car != null)
 	            		if(!add && !added[i] && keys[i] == ranks[j]) {
 							added[i] = true;
@@ -399,8 +399,8 @@ public class GameController : MonoBehaviour {
 			racer[i].cpuBias = CPUBiasArray[i] * CPUDifficultyFactor;
 			racer[i].cpuDifficulty = cpuDifficulty;
 			
-			// Slots from totalPlayers upward sit out the race. With CPUs on, all 8 take part.
-			if(i+1 <= totalPlayers)
+			// With CPUs on, all 8 take part; with CPUs off, only the human slots.
+			if(cpuPlayers || !racer[i].isAI)
 				racer[i].participating = true;
 
 			//set AI racer to random character

@@ -369,9 +369,9 @@ public class KartItems : MonoBehaviour
 					do
 					{
 						foundTarget=true;
-						for(int j=0; j<GameController.totalPlayers; j++)
+						for(int j=0; j<8; j++)
 						{
-							if(GameController.racer[j].car.GetComponent<KartController>().place==targetPlace
+							if(GameController.racer[j].participating && GameController.racer[j].car.GetComponent<KartController>().place==targetPlace
 							   && GameController.racer[j].car.GetComponent<KartController>().finished==true)
 							{
 								foundTarget=false;
@@ -416,9 +416,9 @@ public class KartItems : MonoBehaviour
 				case 21://lightning
 					myItem=0;
 					itemEquipped=false;
-					for(int i=0; i<GameController.totalPlayers; i++)
+					for(int i=0; i<8; i++)
 					{
-						if(GameController.racer[i].car!=gameObject)
+						if(GameController.racer[i].participating && GameController.racer[i].car!=gameObject)
 						{
 							if(GameController.racer[i].car.GetComponent<KartItems>().invincible==false)
 							{

@@ -13,13 +13,13 @@ public class MinimapDrawer : MonoBehaviour {
 	private static KartController[] kcs = new KartController[8];
 
 	/// <summary>
-	/// Fills slots by playerID. Slots beyond totalPlayers stay null, and a playerID of 8 or more
+	/// Fills slots by playerID. Slots without a kart stay null, and a playerID of 8 or more
 	/// would overflow the array.
 	/// </summary>
 	public static void UpdateKartControllers() {
 		kcs = new KartController[8];
 
-		for(int q = 0; q < GameController.totalPlayers; q++) {
+		for(int q = 0; q < 8; q++) {
 			foreach(KartController kc in GameObject.FindObjectsOfType<KartController>())
 				if(kc.playerID == q) kcs[q] = kc;
 		}

@@ -23,8 +23,8 @@ public class shell : MonoBehaviour {
 	/// </summary>
 	public void SetTarget(int place) {
 		target = null;
-		for(int i = 0; i < GameController.totalPlayers; i++)
-			if(GameController.racer[i].place == place)
+		for(int i = 0; i < 8; i++)
+			if(GameController.racer[i].participating && GameController.racer[i].place == place)
 				target = GameController.racer[i].car;
 	}
 

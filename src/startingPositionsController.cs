@@ -8,6 +8,7 @@ public class startingPositionsController : MonoBehaviour
 	public void InitCars()
 	{
 		int[] startSpots = { -1, -1, -1, -1, -1, -1, -1, -1 };
+		int entrant = 0;
 		for(int i = 0; i < 8; ++i)
 		{
 			if(GameController.racer[i].participating == true)
@@ -20,10 +21,12 @@ public class startingPositionsController : MonoBehaviour
 				}
 				else
 				{
-					// With no previous result, racer i starts at slot totalPlayers - 1 - i, so
-					// racer 0 starts furthest back. Example: 4 players gives racer 0 slot 3.
-					startSpots[Mathf.RoundToInt(GameController.totalPlayers - 1 - i)] = i;
+					// With no previous result, the entrant-th participating racer starts at slot
+					// totalPlayers - 1 - entrant, so the first starts furthest back. Example: 4
+					// players gives the first slot 3.
+					startSpots[Mathf.RoundToInt(GameController.totalPlayers - 1 - entrant)] = i;
 				}
+				entrant++;
 			}
 		}
 

@@ -25,6 +25,12 @@ public class PiecesTests {
         Assert.Equal(new[] { 2, 6 }, Slots(r => !r.isAI));
         Assert.Equal(8, Slots(r => r.participating).Length);
         Assert.Equal("Hard", GetCPUDifficultyName());
+        Client.localPlayerIDs = new byte[] { 2, 6, 0, 1 };
+        gc.InitializeRacers(2, false, 0);
+        Game.GoTo(4);
+        Client.localPlayerIDs = ids;
+        Assert.Equal(new[] { 2, 6 }, Slots(r => r.participating));
+        Assert.Equal(new[] { 2, 6 }, Slots(r => r.car != null && !r.car.GetComponent<KartController>().movement.AIControlled));
         gc.InitializeRacers(3, false, 0);
         Assert.Equal("None", GetCPUDifficultyName());
         Assert.Equal(3, totalPlayers);
