@@ -206,15 +206,15 @@ public class GameController : MonoBehaviour {
                             // Track scenes start at build index 4, so this maps a scene to its row
                             // in the 16-row table. A stored 0 means no time yet, and any time
                             // replaces it.
-                            if (racer[0].car.GetComponent<KartController>().time < bestTimes[_CurrentSceneID - 4, 0] ||
+                            if (racer[Client.localPlayerIDs[0]].car.GetComponent<KartController>().time < bestTimes[_CurrentSceneID - 4, 0] ||
                                 bestTimes[_CurrentSceneID - 4, 0] == 0)
-                                bestTimes[_CurrentSceneID - 4, 0] = racer[0].car.GetComponent<KartController>().time;
+                                bestTimes[_CurrentSceneID - 4, 0] = racer[Client.localPlayerIDs[0]].car.GetComponent<KartController>().time;
                             // lapTime is read from index 1 through numberOfLaps. The best single
                             // lap is kept in column 1.
                             for (int j = 1; j <= numberOfLaps; j++)
-                                if (racer[0].car.GetComponent<KartController>().lapTime[j] < bestTimes[_CurrentSceneID - 4, 1] ||
+                                if (racer[Client.localPlayerIDs[0]].car.GetComponent<KartController>().lapTime[j] < bestTimes[_CurrentSceneID - 4, 1] ||
                                     bestTimes[_CurrentSceneID - 4, 1] == 0)
-                                    bestTimes[_CurrentSceneID - 4, 1] = racer[0].car.GetComponent<KartController>().lapTime[j];
+                                    bestTimes[_CurrentSceneID - 4, 1] = racer[Client.localPlayerIDs[0]].car.GetComponent<KartController>().lapTime[j];
                         }
                         SaveBestLapTimes();
                     }

@@ -189,8 +189,10 @@ public class RaceTests {
     [Fact]
     public void TimeTrialSavesTheBestTimeAndLap() {
         Game.Boot();
+        byte[] ids = Client.localPlayerIDs;
+        Client.localPlayerIDs = new byte[] { 2, 0, 1, 3 };   // the player races in slot 2
         Game.Race(15, timeTrial: true);   // two laps
-        KartController kart = Game.Kart(0);
+        KartController kart = Game.Kart(2);
         Assert.Single(Karts());
         Assert.Equal(17, kart.items.myItem);
         float along = Scenes.Length - kart.transform.position.x;
@@ -201,6 +203,7 @@ public class RaceTests {
             Engine.Frame(Game.Step);
         }
         Engine.Quit();
+        Client.localPlayerIDs = ids;
         Game.Boot(keepPrefs: true);
         Assert.Equal(kart.time, GameController.bestTimes[15, 0]);
         Assert.Equal(Mathf.Min(kart.lapTime[1], kart.lapTime[2]), GameController.bestTimes[15, 1]);
