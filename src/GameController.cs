@@ -386,10 +386,13 @@ public class GameController : MonoBehaviour {
 
 		for (int i = 0; i < 8; i++)
 			racer[i].isAI = true;
-		// Human slots come from Client.localPlayerIDs, not from the first indices.
+		// Human slots come from Client.localPlayerIDs, not from the first indices, and local
+		// player i takes control scheme i.
 		for (int i = 0; i < 4; i++)
-			if (i < numberOfHumanPlayers)
+			if (i < numberOfHumanPlayers) {
 				racer[Client.localPlayerIDs[i]].isAI = false;
+				racer[Client.localPlayerIDs[i]].controlScheme = (byte)i;
+			}
 	        
         for (int i = 0; i < 8; i++) {
 			racer[i].participating = false;

@@ -31,6 +31,7 @@ public class PiecesTests {
         Client.localPlayerIDs = ids;
         Assert.Equal(new[] { 2, 6 }, Slots(r => r.participating));
         Assert.Equal(new[] { 2, 6 }, Slots(r => r.car != null && !r.car.GetComponent<KartController>().movement.AIControlled));
+        Assert.Equal(new[] { LKInput.ControlType.Keyboard1, LKInput.ControlType.Keyboard2 }, new[] { Game.Kart(2).movement.inputMethod, Game.Kart(6).movement.inputMethod });
         gc.InitializeRacers(3, false, 0);
         Assert.Equal("None", GetCPUDifficultyName());
         Assert.Equal(3, totalPlayers);
