@@ -28,6 +28,7 @@ static class Game {
         GameController.currentRaceNumber = 0;
         GameController.cpuDifficulty = 0;
         GameController.gameSpeed = 1;
+        Client.localPlayerIDs = new byte[] { 0, 1, 2, 3 };
         TouchControls.useTouchControls = false;
         LKInput.Keyboard1.type = LKInput.ControlType.Keyboard1;
         Application.isMobilePlatform = Application.isWebPlayer = Application.isEditor = false;

@@ -189,7 +189,6 @@ public class RaceTests {
     [Fact]
     public void TimeTrialSavesTheBestTimeAndLap() {
         Game.Boot();
-        byte[] ids = Client.localPlayerIDs;
         Client.localPlayerIDs = new byte[] { 2, 0, 1, 3 };   // the player races in slot 2
         Game.Race(15, timeTrial: true);   // two laps
         KartController kart = Game.Kart(2);
@@ -203,7 +202,6 @@ public class RaceTests {
             Engine.Frame(Game.Step);
         }
         Engine.Quit();
-        Client.localPlayerIDs = ids;
         Game.Boot(keepPrefs: true);
         Assert.Equal(kart.time, GameController.bestTimes[15, 0]);
         Assert.Equal(Mathf.Min(kart.lapTime[1], kart.lapTime[2]), GameController.bestTimes[15, 1]);
