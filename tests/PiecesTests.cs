@@ -20,12 +20,10 @@ public class PiecesTests {
         byte[] ids = Client.localPlayerIDs;
         Client.localPlayerIDs = new byte[] { 2, 6, 0, 1 };
         gc.InitializeRacers(2, true, 2);
-        Client.localPlayerIDs = ids;
         Assert.Equal(8, totalPlayers);
         Assert.Equal(new[] { 2, 6 }, Slots(r => !r.isAI));
         Assert.Equal(8, Slots(r => r.participating).Length);
         Assert.Equal("Hard", GetCPUDifficultyName());
-        Client.localPlayerIDs = new byte[] { 2, 6, 0, 1 };
         gc.InitializeRacers(2, false, 0);
         Game.GoTo(4);
         Client.localPlayerIDs = ids;
